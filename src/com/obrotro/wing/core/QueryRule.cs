@@ -294,6 +294,9 @@ namespace com.obrotro.wing.core
 				for (int i = 0; i < values.Length; ++i)
 				{
 					// test each one and combine them along with any other values currently hashed.
+					// A repeated value is hashed once, as Equals does not count repeats.
+					if (System.Array.IndexOf(values, values[i]) < i)
+						continue;
 					var vhash = (values[i] != null) ? values[i].GetHashCode() : -3076811;
 					hash = hash ^ vhash;
 				}

@@ -1,0 +1,8 @@
+namespace CoreApi.Models;
+
+/// <summary>
+/// A printer of the Impressoras setting, handed on as it is by Config.
+/// </summary>
+public class Impressora
+{
+}

@@ -1,0 +1,7 @@
+namespace com.obrotro.wing
+{
+	/// <summary>Base of every Provider.</summary>
+	public interface Component
+	{
+	}
+}

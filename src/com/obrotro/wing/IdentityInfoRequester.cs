@@ -1,0 +1,7 @@
+namespace com.obrotro.wing
+{
+	/// <summary>Implemented by Sources.</summary>
+	public interface IdentityInfoRequester
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace com.obrotro.wing.types
+{
+	/// <summary>The current access conditions of a Context.</summary>
+	public interface AccessConditions
+	{
+	}
+}
