@@ -1,6 +1,7 @@
 global using ConsoleCore;
 using CoreApi.Connector;
 using CoreApi.Data;
+using CoreApi.Models;
 using FirebirdSql.Data.FirebirdClient;
 using Microsoft.Extensions.Configuration;
 using Xunit;
@@ -36,23 +37,12 @@ public abstract class BancoTeste
     protected static void Sistema(int sistema) => Program.AppConfiguration.Sistema = sistema;
 
     /// <summary>Runs a statement whose values are bound to @p0, @p1, ... in order.</summary>
-    protected static int Executa(string sql, params object?[] valores)
+    protected static void Executa(string sql, params object?[] valores)
     {
         using var conn = new Conn();
         using var cmd = Comando(conn, sql, valores);
-        return cmd.ExecuteNonQuery();
+        cmd.ExecuteNonQuery();
     }
-
-    /// <summary>First column of the first row, or null when there is no row or it is NULL.</summary>
-    protected static object? Valor(string sql, params object?[] valores)
-    {
-        using var conn = new Conn();
-        using var cmd = Comando(conn, sql, valores);
-        var valor = cmd.ExecuteScalar();
-        return valor is DBNull ? null : valor;
-    }
-
-    protected static int Conta(string sql, params object?[] valores) => Convert.ToInt32(Valor(sql, valores));
 
     private static FbCommand Comando(Conn conn, string sql, object?[] valores)
     {
@@ -63,5 +53,32 @@ public abstract class BancoTeste
         return cmd;
     }
 
-    protected static SQLiteDbContext Requisicoes() => new SQLiteDbContext();
+    /// <summary>Every row, its columns joined by a space and rows by "; "; NULL shows as "null"
+    /// and dates as yyyy-MM-dd.</summary>
+    protected static string Linhas(string sql, params object?[] valores)
+    {
+        using var conn = new Conn();
+        using var cmd = Comando(conn, sql, valores);
+        using var reader = cmd.ExecuteReader();
+        var linhas = new List<string>();
+        while (reader.Read())
+        {
+            var colunas = new List<string>();
+            for (int i = 0; i < reader.FieldCount; i++)
+                colunas.Add(reader.GetValue(i) switch
+                {
+                    DBNull => "null",
+                    DateTime d => d.ToString("yyyy-MM-dd"),
+                    var v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)!,
+                });
+            linhas.Add(string.Join(" ", colunas));
+        }
+        return string.Join("; ", linhas);
+    }
+
+    protected static async Task<Requisicoes?> Requisicao(long id)
+    {
+        using var context = new SQLiteDbContext();
+        return await context.Requisicoes.FindAsync(id);
+    }
 }
