@@ -239,6 +239,15 @@ public class ComandaTests : BancoTeste
         Assert.Equal("2/1 101 1 N ref 0 ''; 2/2 102 1 N ref 0 ''; 2/3 103 1 N ref 0 ''; 2/4 104 1 N ref 0 ''; " +
                      "2/5 101 10 N ref 5 'sem gelo'; 2/6 102 5 N ref 5 ''; 2/7 103 10 N ref 0 ''", Itens(await new ComandaItens().CarregaItensComanda(2)));
         Assert.Equal("2", Linhas("SELECT PRE_ID FROM TB_PVENDA_DAVPED"));
+
+        CabecalhoTb(3, 7, total: 20);
+        await InsereItens(Item(3, 2, 10, referencia: 2, observacao: "sem gelo"), Item(3, 3, 5, referencia: 2), Item(3, 4, 5));
+        int vazia = await new Comanda().TravaComanda(new Comanda { Numero = 9, Data = Hoje, IdAtendente = 7 });
+        Assert.Equal(vazia, (await new Comanda().ComandaIdPeloNumero(9)).id);
+        Assert.True(await new Comanda().TransferirComanda(3, vazia, 9));
+        Assert.Equal($"{vazia}/1 102 10 N ref 1 'sem gelo'; {vazia}/2 103 5 N ref 1 ''; {vazia}/3 104 5 N ref 0 ''", Itens(await new ComandaItens().CarregaItensComanda(vazia)));
+        Assert.Equal("20 1 19", Linhas("SELECT PRE_SUB_TOTAL, PRE_DESCONTO, PRE_VLR_TOTAL FROM TB_PVENDA_DAVPED WHERE PRE_ID = @p0", vazia));
+        Assert.Empty(Linhas("SELECT PRE_ID FROM TB_PVENDA_DAVPED WHERE PRE_ID = 3"));
     }
 
     [Fact]
@@ -306,13 +315,13 @@ public class ComandaTests : BancoTeste
         Cabecalho(2, 11, pai: 1);
         Cabecalho(3, 12, pai: 1);
         Cabecalho(4, 13, pai: 1);
-        await InsereItens(Item(2, 2, 4, grupo: 5), Item(2, 1, 6), Item(3, 1, 1), Item(4, 1, 3));
+        await InsereItens(Item(2, 2, 4, grupo: 5, referencia: 1), Item(2, 1, 6), Item(3, 1, 1), Item(4, 1, 3));
 
         var grupo = (await new ComandaGrupo().CarregaComandaGrupo(1, 3)).ToList();
         Assert.Equal(new[] { 2, 4 }, grupo.Select(g => g.Comanda.Id));
         Assert.Equal(1, grupo[0].Comanda.IdComandaPai);
-        Assert.Equal("2/1 Prato 101 6 Ana 3 12:00 0; 2/2 Prato 102 4 Ana 3 12:00 5",
-            string.Join("; ", grupo[0].ComandaItens.Select(i => $"{i.IdComanda}/{i.Ordem} {i.Descricao} {i.ValorTotal} {i.NomeVendedor} {i.LocalEstoque} {i.Hora} {i.ImpGrupo}")));
+        Assert.Equal("2/1 Prato 101 6 Ana 3 12:00 0 ref 0; 2/2 Prato 102 4 Ana 3 12:00 5 ref 1",
+            string.Join("; ", grupo[0].ComandaItens.Select(i => $"{i.IdComanda}/{i.Ordem} {i.Descricao} {i.ValorTotal} {i.NomeVendedor} {i.LocalEstoque} {i.Hora} {i.ImpGrupo} ref {i.Produto_id_ref}")));
         Assert.Equal(new[] { 1 }, grupo[1].ComandaItens.Select(i => i.Ordem));
     }
 

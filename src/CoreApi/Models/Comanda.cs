@@ -597,8 +597,8 @@ namespace CoreApi.Models
                                     object nAux = await cmdFb.ExecuteScalarAsync();
                                     // The moved items are numbered after the target's last
                                     // sequence. Example: target max 4 and three items give 5, 6
-                                    // and 7.
-                                    int ordem = (int)nAux;
+                                    // and 7; a target with no items gives 1, 2 and 3.
+                                    int ordem = nAux is DBNull ? 0 : (int)nAux;
                                     int produto_id_ref = 0;
                                     ComandaItens comandaItens = new ComandaItens();
                                     IEnumerable<ComandaItens> itens = await comandaItens.CarregaItensComanda(idComandaOld);

@@ -361,8 +361,11 @@ namespace CoreApi.Models
                             flagI = reader.GetFieldValue<string>(23);
                         else
                             flagI = "";
-                        // Column 24 (MOVINCR_REF) is not read in this branch, and 0 is passed in
-                        // its place.
+                        int movIncrRef;
+                        if (!await reader.IsDBNullAsync(24))
+                            movIncrRef = (int)reader.GetFieldValue<int>(24);
+                        else
+                            movIncrRef = 0;
                         string md5;
                         if (!await reader.IsDBNullAsync(25))
                             md5 = reader.GetFieldValue<string>(25);
@@ -396,7 +399,7 @@ namespace CoreApi.Models
 
                         cmdItens.Add(new ComandaItens(idComandaItem, movIncr, codigoProduto, descricao,
                                                       quantidade, precoUnitario, descontoItem, valorTotalItem,
-                                                      flagCItem, observacao, flagI, 0, md5,
+                                                      flagCItem, observacao, flagI, movIncrRef, md5,
                                                       localEstoque, idVendedorItem, nomeVendedor, hora, impGrupo));
                 }
 
