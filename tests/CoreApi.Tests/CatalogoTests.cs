@@ -67,6 +67,13 @@ public class CatalogoTests : BancoTeste
 
         var itens = await new FormaPagamentoItem().CarregaItemFormaPagamentos();
         Assert.Equal(new[] { "1 Visa 4" }, itens.Select(i => i.Id + " " + i.Nome + " " + i.IdFormaPagamento));
+
+        Sistema(3);
+        Executa("INSERT INTO TB_FINALIZADORAS (FIN_ID, FIN_NOME) VALUES (4, 'Cartao')");
+        Executa("INSERT INTO TB_FINALIZADORAS (FIN_ID, FIN_NOME) VALUES (2, 'Cheque')");
+        Executa("INSERT INTO TB_FINALIZADORAS (FIN_ID, FIN_NOME) VALUES (1, 'Dinheiro')");
+        itens = await new FormaPagamentoItem().CarregaItemFormaPagamentos();
+        Assert.Equal(new[] { "1 Dinheiro 1", "4 Cartao 4" }, itens.Select(i => i.Id + " " + i.Nome + " " + i.IdFormaPagamento));
     }
 
     [Fact]
@@ -143,6 +150,7 @@ public class CatalogoTests : BancoTeste
         Assert.Equal("2 Chopp 12 10/2; 1 Suco de laranja 8.5 10/1", Texto(await new Produto().CarregaProdutosCategoria(10)));
         Assert.Empty(await new Produto().CarregaProdutosCategoria(20));
         Assert.Equal("1 Suco de laranja 8.5 10/1", Texto(await new Produto().CarregaProdutosByDescricao("uco")));
+        Assert.Equal(new[] { "", "1" }, (await new Produto().CarregaProdutos()).Select(p => p.Barcode));
     }
 
     [Fact]
@@ -156,12 +164,12 @@ public class CatalogoTests : BancoTeste
         Executa("INSERT INTO TB_PRODUTOS (PRO_ID, PRO_DESCRICAO, PRO_GRUPO, PRO_PRECO_V_PADRAO, PRO_PRECO_V_PROMOC) VALUES (17, 'Pastel de fora', 2, 4.00, 0)");
         string Texto(IEnumerable<Produto> lista) => string.Join("; ", lista.Select(p => $"{p.Id} {p.Descricao} {p.Preco} {p.IdCategoria}/{p.IdSubcategoria} '{p.Barcode}'"));
 
-        Assert.Equal("16 Coxinha 6 1/0 ''; 15 Pastel 7.5 1/0 ''", Texto(await new Produto().CarregaProdutos()));
+        Assert.Equal("16 Coxinha 6 1/0 ''; 15 Pastel 7.5 1/0 '789'", Texto(await new Produto().CarregaProdutos()));
         Assert.Equal(Texto(await new Produto().CarregaProdutos()), Texto(await new Produto().CarregaProdutosByLocalEstoque(99)));
-        Assert.Equal("15 Pastel 7.5 1/0 ''", Texto(await new Produto().CarregaProdutosById(15)));
+        Assert.Equal("15 Pastel 7.5 1/0 '789'", Texto(await new Produto().CarregaProdutosById(15)));
         Assert.Empty(await new Produto().CarregaProdutosById(17));
-        Assert.Equal("16 Coxinha 6 1/0 ''; 15 Pastel 7.5 1/0 ''", Texto(await new Produto().CarregaProdutosCategoria(1)));
-        Assert.Equal("15 Pastel 7.5 1/0 ''", Texto(await new Produto().CarregaProdutosByDescricao("Past")));
+        Assert.Equal("16 Coxinha 6 1/0 ''; 15 Pastel 7.5 1/0 '789'", Texto(await new Produto().CarregaProdutosCategoria(1)));
+        Assert.Equal("15 Pastel 7.5 1/0 '789'", Texto(await new Produto().CarregaProdutosByDescricao("Past")));
     }
 
     [Fact]

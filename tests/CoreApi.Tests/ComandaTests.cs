@@ -302,6 +302,10 @@ public class ComandaTests : BancoTeste
         Program.AppConfiguration.HabilitaQrCode = "N";
         Assert.Equal(0, (await new Comanda().ComandaIdByTag("0042")).id);
         Assert.Equal(0, (await new Comanda().ComandaIdByTag("CHIP8")).id);
+
+        Executa("INSERT INTO RES_PULSEIRAS (ID, NRO_CHIP) VALUES (5, '77')");
+        Assert.Equal(5, await new Comanda().ComandaPelaTAG(77));
+        Assert.Equal(0, await new Comanda().ComandaPelaTAG(78));
     }
 
     [Fact]
@@ -323,6 +327,14 @@ public class ComandaTests : BancoTeste
         Assert.Equal("2/1 Prato 101 6 Ana 3 12:00 0 ref 0; 2/2 Prato 102 4 Ana 3 12:00 5 ref 1",
             string.Join("; ", grupo[0].ComandaItens.Select(i => $"{i.IdComanda}/{i.Ordem} {i.Descricao} {i.ValorTotal} {i.NomeVendedor} {i.LocalEstoque} {i.Hora} {i.ImpGrupo} ref {i.Produto_id_ref}")));
         Assert.Equal(new[] { 1 }, grupo[1].ComandaItens.Select(i => i.Ordem));
+
+        Sistema(1);
+        CabecalhoTb(1, 10);
+        CabecalhoTb(2, 11);
+        await InsereItens(Item(1, 1, 6), Item(1, 2, 4, referencia: 1), Item(2, 1, 3));
+        grupo = (await new ComandaGrupo().CarregaComandaGrupo(1, 2)).ToList();
+        Assert.Equal("1: 1/1 101 6 N ref 0 ''; 1/2 102 4 N ref 1 ''", string.Join(" | ", grupo.Select(g => g.Comanda.Id + ": " + Itens(g.ComandaItens))));
+        Assert.Empty(await new ComandaGrupo().CarregaComandaGrupo(1, 1));
     }
 
     [Fact]

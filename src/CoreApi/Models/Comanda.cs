@@ -94,7 +94,7 @@ namespace CoreApi.Models
         {
             Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " Iniciando Gravação Comanda ... ");
             Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " Comanda:" + JsonConvert.SerializeObject(comanda));
-            var context = new SQLiteDbContext();
+            await using var context = new SQLiteDbContext();
             // The request id is the key into the local SQLite request store; a save is only
             // attempted for a request registered beforehand, and a request already marked "S" is
             // never written again.
@@ -193,7 +193,7 @@ namespace CoreApi.Models
                                 }
                             }
                             await cmdFb.ExecuteNonQueryAsync();
-                            Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " Atualizou Comanda Número[" + comanda.Numero.ToString() + "] - ID[" + comanda.Id.ToString() + "] - Valor[" + comanda.SubTotal.ToString() + "]");
+                            Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " Atualizou Comanda Número[" + comanda.Numero.ToString() + "] - ID[" + comanda.Id.ToString() + "] - Valor[" + subtotal.ToString() + "]");
                             // Commit happens before the local request record is saved; if that
                             // save fails, Firebird already holds the data while the request record
                             // is not updated.
@@ -386,13 +386,13 @@ namespace CoreApi.Models
                         return payRequisicoes.Id;
                     }
                 }
-                // 0 is returned both when no request was asked for and on any error, so callers
-                // cannot tell these apart from the return value alone.
+                // 0 is returned when no request was asked for, and -1 on any error.
                 return 0;
             }
-            catch
+            catch (Exception erro)
             {
-                return 0;
+                Console.Error.WriteLine(erro);
+                return -1;
             }
         }
         /// <summary>
@@ -882,8 +882,7 @@ namespace CoreApi.Models
             }
         }
         /// <summary>
-        /// Returns the value of ExecuteNonQuery for the statement, the affected-row count, not a
-        /// selected id.
+        /// Returns the id of the wristband whose chip number is numero, or 0 when there is none.
         /// </summary>
         public async Task<Int32> ComandaPelaTAG(int numero)
         {
@@ -892,14 +891,14 @@ namespace CoreApi.Models
             {
                 using (FbCommand cmdFb = conn.fbConnection.CreateCommand())
                 {
-                    cmdFb.CommandText = "SELECT id FROM RES_PULSEIRAS WHERE NRO_CHIP  DNRO = @numero;";
+                    cmdFb.CommandText = "SELECT id FROM RES_PULSEIRAS WHERE NRO_CHIP = @numero;";
                     cmdFb.CommandType = CommandType.Text;
                     cmdFb.Connection = conn.fbConnection;
                     cmdFb.Parameters.Clear();
                     cmdFb.Parameters.AddWithValue("@numero", numero);
                     conn.fbConnection.Open();
-                    int retorno = await cmdFb.ExecuteNonQueryAsync();
-                    return retorno;
+                    object retorno = await cmdFb.ExecuteScalarAsync();
+                    return retorno == null ? 0 : (int)retorno;
                 }
             }
         }

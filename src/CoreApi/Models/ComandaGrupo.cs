@@ -37,13 +37,15 @@ namespace CoreApi.Models
             {
                 
 
-                     // In Sistema 1 and 3 the query matches only the open tab whose own id equals
-                     // the group id, and it returns only header columns.
+                     // Sistema 1 and 3 headers have no parent reference, so there the group is the
+                     // open tab whose own id equals the group id, unless it is the current tab.
                      if (Program.AppConfiguration.Sistema.Equals(1) || Program.AppConfiguration.Sistema.Equals(3))
                         cmdFb.CommandText = "SELECT " +
-                                                "pre_id,pre_nr_dav_pedido,pre_data_emissao,ven_id,cli_id,pre_sub_total,pre_desconto,pre_vlr_total,pre_flag_c,pre_flag_p,pre_md5 as flag_usu,0 as idcomandapai, 0 as numerocomandapai " +
-                                            "FROM TB_PVENDA_DAVPED " +
-                                                "where pre_id = @id and pre_flag_p ='N' and pre_flag_c = 'N' and pre_tpo_dav_pedido = 'C' ;";             
+                                                "pd.pre_id,pd.pre_nr_dav_pedido,pd.pre_data_emissao,pd.ven_id,pd.cli_id,pd.pre_sub_total,pd.pre_desconto,pd.pre_vlr_total,pd.pre_flag_c,pd.pre_flag_p,pd.pre_md5 as flag_usu,0 as idcomandapai, 0 as numerocomandapai, " +
+                                                "ite.pre_id,ite.ite_nr_seq_item,ite.pro_id,ite.ite_descricao,ite.ite_quantidade,ite.ite_preco_unit,ite.ite_desconto,ite.ite_vlr_total,ite.ite_flag_c,ite.ite_observacao,ite.ite_flag_i,ite.ite_nr_seq_ref,ite.ite_md5 " +
+                                            "FROM TB_PVENDA_DAVPED pd " +
+                                                "inner join TB_PVENDA_DAVPED_ITENS ite on ite.pre_id = pd.pre_id " +
+                                                "where pd.pre_id = @id and pd.pre_id <> @idatual and pd.pre_flag_p ='N' and pd.pre_flag_c = 'N' and pd.pre_tpo_dav_pedido = 'C' ORDER BY pd.pre_id,ite.ite_nr_seq_item ;";             
                      else
                         cmdFb.CommandText = "SELECT " +
                                                 "cc.cmd_id,cc.numero,cc.data,cc.vdd_codigo,cc.cli_codigo,cc.subtotal,cc.desconto,cc.valor_total,  " +

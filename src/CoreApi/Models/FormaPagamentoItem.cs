@@ -48,9 +48,9 @@ namespace CoreApi.Models
 
                 if (Program.AppConfiguration.Sistema.Equals(1) || Program.AppConfiguration.Sistema.Equals(3))
                 {
-                    // This layout selects only two columns, yet ReadAllAsync reads column 2, so
-                    // reading the first row fails with this query.
-                    cmdFb.CommandText = "SELECT FIN_ID,FIN_NOME FROM TB_FINALIZADORAS WHERE FIN_ID IN (" + string.Join(",", parametros) + ") ORDER BY FIN_ID";
+                    // This layout has no sub-items, so each payment method is its own single
+                    // item, with itself as the parent method.
+                    cmdFb.CommandText = "SELECT FIN_ID,FIN_NOME,FIN_ID as IDFORMAPAGAMENTO FROM TB_FINALIZADORAS WHERE FIN_ID IN (" + string.Join(",", parametros) + ") ORDER BY FIN_ID";
                 }
                 else
                 {

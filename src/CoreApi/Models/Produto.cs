@@ -162,8 +162,8 @@ using System.Threading.Tasks;
                             " p.pro_cod_barra as barcode, 0 as idsubcategoria "+                         
                             "from TB_PRODUTOS p  inner join TB_PRODUTOS_GRUPO g on g.gru_id = p.pro_grupo  where pro_id = @produto and g.gru_app='S' order by p.pro_descricao ;";
                     }else{
-                        // This select has no barcode column, unlike the general list. ReadAllAsync
-                        // does not read barcode, so the missing column causes no error.
+                        // This select has no barcode column, unlike the general list, so ReadAllAsync
+                        // leaves the barcode empty.
                         cmdFb.CommandText = "select p.codipro as id,p.descricao,p.codigru as idcategoria,pl.preve_go as preco,p.codisgr as idsubcategoria "+
                             "from produtos p "+
                             "inner join produtos_lojas pl on (pl.emp_codigo = @empresa and pl.codipro = p.codipro ) "+                      
@@ -301,16 +301,18 @@ using System.Threading.Tasks;
                         var idcategoria = await reader.GetFieldValueAsync<decimal>(reader.GetOrdinal("idCategoria"));
                         int iIdCategoria = Convert.ToInt32(idcategoria);
                         // Column names are looked up through GetOrdinal. Each select must alias
-                        // its columns id, descricao, preco, idCategoria and idsubcategoria, or
-                        // this lookup throws.
+                        // its columns id, descricao, preco, idCategoria, idsubcategoria and
+                        // barcode, or this lookup throws.
                         var idsubcategoria = await reader.GetFieldValueAsync<int>(reader.GetOrdinal("idsubcategoria"));
-                        // Barcode is always set to an empty string here, whatever the query
-                        // returned.
-                        produtos.Add(new Produto("",sId, descricao, fPreco, iIdCategoria, idsubcategoria));
+                        // A null barcode becomes an empty string.
+                        var barcode = Convert.ToString(reader.GetValue(reader.GetOrdinal("barcode")));
+                        produtos.Add(new Produto(barcode,sId, descricao, fPreco, iIdCategoria, idsubcategoria));
                     }
                 }
                 else
                 {
+                    // Only the general lists select a barcode column here; the others leave it empty.
+                    bool temBarcode = Enumerable.Range(0, reader.FieldCount).Any(i => reader.GetName(i).Equals("barcode", StringComparison.OrdinalIgnoreCase));
                     while (await reader.ReadAsync())
                     {
                         var id = await reader.GetFieldValueAsync<int>(reader.GetOrdinal("id"));
@@ -320,7 +322,8 @@ using System.Threading.Tasks;
                         float fPreco = (float)preco;
                         var idCategoria = await reader.GetFieldValueAsync<int>(reader.GetOrdinal("idCategoria"));
                         var idsubcategoria = await reader.GetFieldValueAsync<int>(reader.GetOrdinal("idsubcategoria"));
-                        produtos.Add(new Produto("",sId, descricao, fPreco, idCategoria, idsubcategoria));
+                        var barcode = temBarcode ? Convert.ToString(reader.GetValue(reader.GetOrdinal("barcode"))) : "";
+                        produtos.Add(new Produto(barcode,sId, descricao, fPreco, idCategoria, idsubcategoria));
                     }
                 }
             }
