@@ -66,17 +66,20 @@ public class WingTests
         var original = Recurso("1", "Mail", "Office");
         var abrir = new Abrir();
         original.setBehavior("open", abrir);
+        original.getAttributesForWrite().put(AttributeName.DESCRIPTION, null);
         var escudo = new ResourceShield(original);
         Assert.Same(original.getAttributesForRead(), escudo.getAttributesForRead());
 
         escudo.appendAttributeValue(AttributeName.DISPLAY_PATH, "Desktop");
         escudo.setAttribute(AttributeName.DISPLAY_NAME, "Renamed");
         escudo.removeBehavior("open");
-        original.setAttribute(AttributeName.DESCRIPTION, "later");
+        original.setAttribute(AttributeName.ENABLED, "later");
 
         Assert.Equal(new[] { "Office", "Desktop" }, escudo.getAttributeStringValues(AttributeName.DISPLAY_PATH));
         Assert.Equal("Renamed", escudo.getAttributeString(AttributeName.DISPLAY_NAME));
-        Assert.False(escudo.hasAttribute(AttributeName.DESCRIPTION));
+        Assert.False(escudo.hasAttribute(AttributeName.ENABLED));
+        Assert.True(escudo.hasAttribute(AttributeName.DESCRIPTION));
+        Assert.Null(escudo.getAttribute(AttributeName.DESCRIPTION));
         Assert.False(escudo.hasBehavior("open"));
         Assert.Equal(new[] { "Office" }, original.getAttributeStringValues(AttributeName.DISPLAY_PATH));
         Assert.Equal("Mail", original.getAttributeString(AttributeName.DISPLAY_NAME));
@@ -137,6 +140,10 @@ public class WingTests
         Assert.Equal(Regra(QueryOperator.HAS_VALUE, null), Regra(QueryOperator.HAS_VALUE, null));
         Assert.NotEqual(Regra(QueryOperator.HAS_VALUE, null), Regra(QueryOperator.HAS_VALUE));
         Assert.NotEqual(Regra(QueryOperator.HAS_VALUE, "a"), new QueryRule(AttributeName.ID, QueryOperator.HAS_VALUE, new[] { "a" }));
+        var semNome = new QueryRule(null, QueryOperator.HAS_VALUE, new[] { "a" });
+        Assert.Equal(semNome, new QueryRule(null, QueryOperator.HAS_VALUE, new[] { "a" }));
+        Assert.Equal(semNome.GetHashCode(), new QueryRule(null, QueryOperator.HAS_VALUE, new[] { "a" }).GetHashCode());
+        Assert.NotEqual(semNome, Regra(QueryOperator.HAS_VALUE, "a"));
     }
 
     [Fact]

@@ -38,8 +38,7 @@ namespace com.obrotro.wing.core
 		/// </seealso>
 		public QueryRule(String attrName, QueryOperator @operator, String[] values)
 		{
-			// Only the operator is checked; a null attribute name is allowed, but Equals and
-			// GetHashCode then throw.
+			// Only the operator is checked; a null attribute name is allowed.
 			if (@operator == null)
 			{
 				throw new java.lang.IllegalArgumentException("operator must be non-null");
@@ -164,7 +163,7 @@ namespace com.obrotro.wing.core
 			QueryRule t = (QueryRule) ob;
 			// Values are compared as sets, so order and duplicates do not matter; this stays in
 			// line with the XOR hash.
-			return ((attrName.Equals(t.attrName) &&
+			return ((String.Equals(attrName, t.attrName) &&
 				@operator.Equals(t.@operator) &&
 				CtxArrays.areEqualSets(values, t.values)) );
 		}
@@ -279,8 +278,8 @@ namespace com.obrotro.wing.core
 		/// </returns>
 		public override int GetHashCode()
 		{
-			// attrName.GetHashCode throws when the name is null.
-			int hash = attrName.GetHashCode() ^ @operator.GetHashCode() ^ hashValues();
+			// A null name hashes as 0.
+			int hash = (attrName != null ? attrName.GetHashCode() : 0) ^ @operator.GetHashCode() ^ hashValues();
 			return hash;
 		}
 

@@ -47,8 +47,8 @@ namespace com.obrotro.wing.core
                     var key = keysEnum.next();
 					var original = (java.util.List)originals.get(key);
 
-					// A null list in the original makes the ArrayList constructor throw.
-					copies.put(key, new java.util.ArrayList(original));
+					// A null list in the original stays null in the copy.
+					copies.put(key, original == null ? null : new java.util.ArrayList(original));
 				}
 				attributes = copies;
 			}
