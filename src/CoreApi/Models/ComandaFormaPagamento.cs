@@ -35,7 +35,7 @@ namespace CoreApi.Models
         /// <summary>
         /// Inserir forma de pagamento na comanda cabecalho.
         /// </summary>
-        public async Task InsereFormasPagamentoComanda(ComandaFormaPagamento ComandaFormaPagamentos)
+        public async Task InsereFormasPagamentoComanda(ComandaFormaPagamento comandaFormaPagamento)
         {
             // Each call opens its own connection and runs a single insert; the tab's table set is
             // chosen by the configured Sistema, with 1 and 3 using the TB_PVENDA_DAVPED_FIN table
@@ -54,9 +54,9 @@ namespace CoreApi.Models
 
                 cmdFb.CommandType = CommandType.Text;
                 cmdFb.Connection = conn.fbConnection;
-                cmdFb.Parameters.AddWithValue("@id", ComandaFormaPagamentos.IdComanda);
-                cmdFb.Parameters.AddWithValue("@idfinalizadora", ComandaFormaPagamentos.IdFormaPagamento);
-                cmdFb.Parameters.AddWithValue("@valor", ComandaFormaPagamentos.Valor);
+                cmdFb.Parameters.AddWithValue("@id", comandaFormaPagamento.IdComanda);
+                cmdFb.Parameters.AddWithValue("@idfinalizadora", comandaFormaPagamento.IdFormaPagamento);
+                cmdFb.Parameters.AddWithValue("@valor", comandaFormaPagamento.Valor);
 
                 // Sistema 1 and 3 always store item 1 and ignore the document, since their insert
                 // has no document column; @documento is still added but never referenced by that
@@ -68,8 +68,8 @@ namespace CoreApi.Models
                 }
                 else
                 {
-                    cmdFb.Parameters.AddWithValue("@idItem", ComandaFormaPagamentos.IdItemFormaPagamento);
-                    cmdFb.Parameters.AddWithValue("@documento", ComandaFormaPagamentos.Documento);                    
+                    cmdFb.Parameters.AddWithValue("@idItem", comandaFormaPagamento.IdItemFormaPagamento);
+                    cmdFb.Parameters.AddWithValue("@documento", comandaFormaPagamento.Documento);                    
                 }
                 // The connection is opened only after the command is fully built, so a failure
                 // while picking the SQL or adding parameters never leaves an open connection.
@@ -186,23 +186,23 @@ namespace CoreApi.Models
                      if (Program.AppConfiguration.Sistema.Equals(1) || Program.AppConfiguration.Sistema.Equals(3))
                     {
                         ComandaFormasPagamento.Add(new ComandaFormaPagamento(
-                            idComanda: (int)  await reader.GetFieldValueAsync<int>(0),
-                            ordem: (int)  await reader.GetFieldValueAsync<int>(1),
-                            idFormaPagamento: (int)  await reader.GetFieldValueAsync<int>(2),
-                            idItemFormaPagamento: (int)  await reader.GetFieldValueAsync<int>(3),
-                            valor: System.Convert.ToDecimal((double) await reader.GetFieldValueAsync<double>(4)),
-                            documento: (string)  await reader.GetFieldValueAsync<string>(5)
+                            idComanda: await reader.GetFieldValueAsync<int>(0),
+                            ordem: await reader.GetFieldValueAsync<int>(1),
+                            idFormaPagamento: await reader.GetFieldValueAsync<int>(2),
+                            idItemFormaPagamento: await reader.GetFieldValueAsync<int>(3),
+                            valor: System.Convert.ToDecimal(await reader.GetFieldValueAsync<double>(4)),
+                            documento: await reader.GetFieldValueAsync<string>(5)
                         ));
                     }
                     else
                     {
                         ComandaFormasPagamento.Add(new ComandaFormaPagamento(
-                            idComanda: (int)  await reader.GetFieldValueAsync<int>(0),
-                            ordem: (int)  await reader.GetFieldValueAsync<int>(1),
-                            idFormaPagamento: (int)  await reader.GetFieldValueAsync<int>(2),
-                            idItemFormaPagamento: (int)  await reader.GetFieldValueAsync<int>(3),
-                            valor: System.Convert.ToDecimal((decimal) await reader.GetFieldValueAsync<decimal>(4)),
-                            documento: (string)  await reader.GetFieldValueAsync<string>(5)
+                            idComanda: await reader.GetFieldValueAsync<int>(0),
+                            ordem: await reader.GetFieldValueAsync<int>(1),
+                            idFormaPagamento: await reader.GetFieldValueAsync<int>(2),
+                            idItemFormaPagamento: await reader.GetFieldValueAsync<int>(3),
+                            valor: await reader.GetFieldValueAsync<decimal>(4),
+                            documento: await reader.GetFieldValueAsync<string>(5)
                         ));
                     }                        
                 }

@@ -71,13 +71,8 @@ namespace CoreApi.Models
 
                 conn.fbConnection.Open();
 
-                var comanda = new List<ComandaGrupo>();
-
                 var dataReader = await cmdFb.ExecuteReaderAsync();
-                comanda = await ReadAllAsync(dataReader);
-
-
-                return comanda;
+                return await ReadAllAsync(dataReader);
             }
         }
         /// <summary>
@@ -105,7 +100,7 @@ namespace CoreApi.Models
                         
                         // A new tab id closes the previous group. For example, rows for tabs 5, 5
                         // and 7 give tab 5 with two items and tab 7 with one item.
-                        if ((int)reader.GetFieldValue<int>(0) != idComanda)
+                        if (reader.GetFieldValue<int>(0) != idComanda)
                         {
                             // No group is flushed on the very first row, because there is nothing
                             // collected yet.
@@ -115,19 +110,19 @@ namespace CoreApi.Models
                                 cmdItens = new List<ComandaItens>();
                             }
 
-                           int id = (int)reader.GetFieldValue<int>(0);
-                           int numero =  (int)reader.GetFieldValue<int>(1);
-                           System.DateTime data =(System.DateTime) reader.GetFieldValue<System.DateTime>(2);
+                           int id = reader.GetFieldValue<int>(0);
+                           int numero =  reader.GetFieldValue<int>(1);
+                           System.DateTime data = reader.GetFieldValue<System.DateTime>(2);
                             // Nullable header columns fall back to 0 or an empty string instead of
                             // throwing.
                             int idVendedor;
                             if (!await reader.IsDBNullAsync(3))
-                                idVendedor = (int) reader.GetFieldValue<int>(3);
+                                idVendedor = reader.GetFieldValue<int>(3);
                             else
                                 idVendedor = 0;
                             int idCliente;
                             if (!await reader.IsDBNullAsync(4))
-                                idCliente = (int)reader.GetFieldValue<int>(4);
+                                idCliente = reader.GetFieldValue<int>(4);
                             else
                                 idCliente = 0;
                             // Sistema 1 and 3 return money as double and it is narrowed to float,
@@ -160,19 +155,19 @@ namespace CoreApi.Models
                                 flag_p = reader.GetFieldValue<string>(9);
                             else
                                 flag_p = "";
-                            string flag_s;
+                            string travada;
                             if (!await reader.IsDBNullAsync(10))
-                                flag_s = reader.GetFieldValue<string>(10);
+                                travada = reader.GetFieldValue<string>(10);
                             else
-                                flag_s = "";
+                                travada = "";
                             int idComandaPai;
                             if (!await reader.IsDBNullAsync(11))
-                                idComandaPai = (int)reader.GetFieldValue<int>(11);
+                                idComandaPai = reader.GetFieldValue<int>(11);
                             else
                                 idComandaPai= 0;
                             int nroComandaPai;
                             if (!await reader.IsDBNullAsync(12))
-                                nroComandaPai = (int)reader.GetFieldValue<int>(12);
+                                nroComandaPai = reader.GetFieldValue<int>(12);
                             else
                                 nroComandaPai = 0;
 
@@ -183,7 +178,7 @@ namespace CoreApi.Models
                              cmdAtual = new Comanda(id, numero, data,
                                                                       idVendedor, idCliente, subtotal,           
                                                                       descontoGeral, valorTotal,
-                                                                        flag_c,flag_p, flag_s,idComandaPai,nroComandaPai);
+                                                                        flag_c,flag_p, travada,idComandaPai,nroComandaPai);
 
                             idComanda = cmdAtual.Id;
 
@@ -193,8 +188,8 @@ namespace CoreApi.Models
 
                         // The item columns start at index 13 and are read on every row, including
                         // the first row of each tab.
-                        int idComandaItem = (int)reader.GetFieldValue<int>(13);
-                        int movIncr = (int)reader.GetFieldValue<int>(14);
+                        int idComandaItem = reader.GetFieldValue<int>(13);
+                        int movIncr = reader.GetFieldValue<int>(14);
                         // In Sistema 1 and 3 CODIPRO comes back as a decimal and is converted to a
                         // 64-bit integer.
                         long codigoProduto = System.Convert.ToInt64(reader.GetFieldValue<decimal>(15)); //CODIPRO
@@ -228,7 +223,7 @@ namespace CoreApi.Models
                             flagI = "";
                         int movIncrRef;
                         if (!await reader.IsDBNullAsync(24))
-                            movIncrRef = (int)reader.GetFieldValue<int>(24);
+                            movIncrRef = reader.GetFieldValue<int>(24);
                         else
                             movIncrRef = 0;
                         string md5;
@@ -251,7 +246,7 @@ namespace CoreApi.Models
                     while (await reader.ReadAsync())
                     {
                         
-                        if ((int)reader.GetFieldValue<int>(0) != idComanda)
+                        if (reader.GetFieldValue<int>(0) != idComanda)
                         {
                             if (idComanda > 0)
                             {
@@ -259,17 +254,17 @@ namespace CoreApi.Models
                                 cmdItens = new List<ComandaItens>();
                             }
 
-                           int id = (int)reader.GetFieldValue<int>(0);
-                           int numero =  (int)reader.GetFieldValue<int>(1);
-                           System.DateTime data =(System.DateTime) reader.GetFieldValue<System.DateTime>(2);
+                           int id = reader.GetFieldValue<int>(0);
+                           int numero =  reader.GetFieldValue<int>(1);
+                           System.DateTime data = reader.GetFieldValue<System.DateTime>(2);
                             int idVendedor;
                             if (!await reader.IsDBNullAsync(3))
-                                idVendedor = (int) reader.GetFieldValue<int>(3);
+                                idVendedor = reader.GetFieldValue<int>(3);
                             else
                                 idVendedor = 0;
                             int idCliente;
                             if (!await reader.IsDBNullAsync(4))
-                                idCliente = (int)reader.GetFieldValue<int>(4);
+                                idCliente = reader.GetFieldValue<int>(4);
                             else
                                 idCliente = 0;
                             float subtotal;
@@ -302,19 +297,19 @@ namespace CoreApi.Models
                                 flag_p = reader.GetFieldValue<string>(9);
                             else
                                 flag_p = "";
-                            string flag_s;
+                            string travada;
                             if (!await reader.IsDBNullAsync(10))
-                                flag_s = reader.GetFieldValue<string>(10);
+                                travada = reader.GetFieldValue<string>(10);
                             else
-                                flag_s = "";
+                                travada = "";
                             int idComandaPai;
                             if (!await reader.IsDBNullAsync(11))
-                                idComandaPai = (int)reader.GetFieldValue<int>(11);
+                                idComandaPai = reader.GetFieldValue<int>(11);
                             else
                                 idComandaPai= 0;
                             int nroComandaPai;
                             if (!await reader.IsDBNullAsync(12))
-                                nroComandaPai = (int)reader.GetFieldValue<int>(12);
+                                nroComandaPai = reader.GetFieldValue<int>(12);
                             else
                                 nroComandaPai = 0;
 
@@ -323,7 +318,7 @@ namespace CoreApi.Models
                              cmdAtual = new Comanda(id, numero, data,
                                                                       idVendedor, idCliente, subtotal,           
                                                                       descontoGeral, valorTotal,
-                                                                        flag_c,flag_p, flag_s,idComandaPai,nroComandaPai);
+                                                                        flag_c,flag_p, travada,idComandaPai,nroComandaPai);
 
                             idComanda = cmdAtual.Id;
 
@@ -331,10 +326,10 @@ namespace CoreApi.Models
                         }
 
                        
-                        int idComandaItem = (int)reader.GetFieldValue<int>(13);
-                        int movIncr = (int)reader.GetFieldValue<int>(14);
+                        int idComandaItem = reader.GetFieldValue<int>(13);
+                        int movIncr = reader.GetFieldValue<int>(14);
                         // Here CODIPRO is read as a 32-bit integer and widened to long.
-                        long codigoProduto = (int)reader.GetFieldValue<int>(15); //CODIPRO
+                        long codigoProduto = reader.GetFieldValue<int>(15); //CODIPRO
                         string descricao;
                         if (!await reader.IsDBNullAsync(16))
                             descricao = reader.GetFieldValue<string>(16);
@@ -365,7 +360,7 @@ namespace CoreApi.Models
                             flagI = "";
                         int movIncrRef;
                         if (!await reader.IsDBNullAsync(24))
-                            movIncrRef = (int)reader.GetFieldValue<int>(24);
+                            movIncrRef = reader.GetFieldValue<int>(24);
                         else
                             movIncrRef = 0;
                         string md5;
@@ -375,12 +370,12 @@ namespace CoreApi.Models
                             md5 = "";
                         int localEstoque;
                         if (!await reader.IsDBNullAsync(26))
-                            localEstoque = (int)reader.GetFieldValue<int>(26);
+                            localEstoque = reader.GetFieldValue<int>(26);
                         else
                             localEstoque = 0;
                         int idVendedorItem;
                         if (!await reader.IsDBNullAsync(27))
-                            idVendedorItem = (int)reader.GetFieldValue<int>(27);
+                            idVendedorItem = reader.GetFieldValue<int>(27);
                         else
                             idVendedorItem = 0;
                         string nomeVendedor;
@@ -395,7 +390,7 @@ namespace CoreApi.Models
                             hora = "";
                         int impGrupo;
                         if (!await reader.IsDBNullAsync(30))
-                            impGrupo = (int)reader.GetFieldValue<int>(30);
+                            impGrupo = reader.GetFieldValue<int>(30);
                         else
                             impGrupo = 0;
 
