@@ -98,16 +98,16 @@ namespace CoreApi.Models
             // The request id is the key into the local SQLite request store; a save is only
             // attempted for a request registered beforehand, and a request already marked "S" is
             // never written again.
-            Requisicoes payRequisicoes = await context.Requisicoes.FindAsync(comanda.IdRequisicao);
-            if (payRequisicoes != null)
+            Requisicoes requisicao = await context.Requisicoes.FindAsync(comanda.IdRequisicao);
+            if (requisicao != null)
             {
-                if (payRequisicoes.Executada.Equals("S"))
+                if (requisicao.Executada.Equals("S"))
                 {
                     Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " Comanda Número [" + comanda.Numero.ToString() + "] já executada anteriormente Requisição [" + comanda.IdRequisicao.ToString() + "]");
                     // A repeated request returns the outcome stored by the first attempt, so a
                     // caller that retries after a lost reply gets the same true or false without
                     // items being inserted twice.
-                    return payRequisicoes.Retorno;
+                    return requisicao.Retorno;
                 }
             }
             else
@@ -119,7 +119,7 @@ namespace CoreApi.Models
             }
             // The request is marked executed in memory before the Firebird work starts; it is
             // persisted, together with Retorno, only after the commit or the rollback below.
-            payRequisicoes.Executada = "S";
+            requisicao.Executada = "S";
             using (Conn conn = new Conn())
             {
                 conn.fbConnection.Open();
@@ -140,7 +140,7 @@ namespace CoreApi.Models
                             // The items are inserted through the same transaction, so a later
                             // failure in this method rolls them back together with the header
                             // update.
-                            await ci.InsereTodosItensComanda(comandaItens.ToArray(), ft);
+                            await ci.InsereTodosItensComanda(comandaItens, ft);
                             Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " Finalizou Gravação dos Itens Comanda Número[" + comanda.Numero.ToString() + "] - ID[" + comanda.Id.ToString() + "]");
 
                             float subtotal = comanda.SubTotal;
@@ -198,8 +198,8 @@ namespace CoreApi.Models
                             // save fails, Firebird already holds the data while the request record
                             // is not updated.
                             ft.Commit();
-                            payRequisicoes.Retorno = true;
-                            context.Update(payRequisicoes);
+                            requisicao.Retorno = true;
+                            context.Update(requisicao);
                             await context.SaveChangesAsync();
                             await context.DisposeAsync();
                             Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + " Finalizou Gravação da Comanda Número[" + comanda.Numero.ToString() + "] - ID[" + comanda.Id.ToString() + "]");
@@ -212,8 +212,8 @@ namespace CoreApi.Models
                             ft.Rollback();
                             // A failed attempt is still recorded as executed with Retorno false,
                             // so repeating the same request id returns false without trying again.
-                            payRequisicoes.Retorno = false;
-                            context.Update(payRequisicoes);
+                            requisicao.Retorno = false;
+                            context.Update(requisicao);
                             await context.SaveChangesAsync();
                             await context.DisposeAsync();
                             return false;
@@ -317,8 +317,7 @@ namespace CoreApi.Models
                     // that id.
                     if (!comanda.Id.Equals(0))
                     {
-                        int retorno = await cmdFb.ExecuteNonQueryAsync();
-                        return retorno;
+                        return await cmdFb.ExecuteNonQueryAsync();
                     }
                     else
                     {
@@ -379,11 +378,11 @@ namespace CoreApi.Models
                 {
                     using(SQLiteDbContext context = new SQLiteDbContext())
                     {
-                        Requisicoes payRequisicoes = new Requisicoes();
-                        payRequisicoes.Executada = "N";
-                        context.Requisicoes.Add(payRequisicoes);
+                        Requisicoes requisicao = new Requisicoes();
+                        requisicao.Executada = "N";
+                        context.Requisicoes.Add(requisicao);
                         await context.SaveChangesAsync();
-                        return payRequisicoes.Id;
+                        return requisicao.Id;
                     }
                 }
                 // 0 is returned when no request was asked for, and -1 on any error.
@@ -430,14 +429,14 @@ namespace CoreApi.Models
             {
                 using (SQLiteDbContext context = new SQLiteDbContext())
                 {
-                    Requisicoes? payRequisicoes = await context.Requisicoes.FindAsync(idRequisicao);
-                    if (payRequisicoes != null)
+                    Requisicoes? requisicao = await context.Requisicoes.FindAsync(idRequisicao);
+                    if (requisicao != null)
                     {
                         // Only a pending request is removed; an executed one is kept so a repeat
                         // of it still returns the stored result.
-                        if (payRequisicoes.Executada.Equals("N"))
+                        if (requisicao.Executada.Equals("N"))
                         {
-                            context.Requisicoes.Remove(payRequisicoes);
+                            context.Requisicoes.Remove(requisicao);
                             await context.SaveChangesAsync();
                         }
                     }
@@ -821,9 +820,9 @@ namespace CoreApi.Models
         {
             Console.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + "[ComandaIdByTag(int numero)] Buscando ID da Comanda TAG Número[" + tag + "]");
             Boolean tagEhAtiva = false;
-            int convert = 0;
+            int numero = 0;
            
-            if (Program.AppConfiguration.HabilitaQrCode.Equals("S") && Int32.TryParse(tag, out convert))
+            if (Program.AppConfiguration.HabilitaQrCode.Equals("S") && Int32.TryParse(tag, out numero))
             {
                 tagEhAtiva = true;
             }
@@ -839,7 +838,7 @@ namespace CoreApi.Models
                     {
                         // This lookup always uses COMANDA_CAB, whatever the configured system.
                         cmdFb.CommandText = "SELECT cmd_id as id,numero,flag_usu as travada FROM COMANDA_CAB WHERE numero = @numero and ((flag_p<>'*') or (flag_p is null)) and  ((flag_c<>'*') or (flag_c is null)) and ((fat_antec<>'S') or (fat_antec is null));";
-                        cmdFb.Parameters.AddWithValue("@numero", convert);
+                        cmdFb.Parameters.AddWithValue("@numero", numero);
                     }
                     else
                     {
