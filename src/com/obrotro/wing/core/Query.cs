@@ -101,8 +101,7 @@ namespace com.obrotro.wing.core
 				return false;
 			}
 			Query t = (Query) ob;
-			// Equality depends on QueryRule.Equals and GetHashCode, so a rule with a null
-			// attribute name throws here.
+			// Equality depends on QueryRule.Equals and GetHashCode.
 			return queryRules.Equals(t.queryRules);
 		}
 
@@ -119,7 +118,7 @@ namespace com.obrotro.wing.core
 				Object a = iter.next();
 				// XOR does not depend on order, so equal sets hash the same however they are
 				// iterated.
-				theHash ^= (a is String)?((String) a).GetHashCode():a.GetHashCode();
+				theHash ^= a.GetHashCode();
 			}
 			return theHash;
 		}

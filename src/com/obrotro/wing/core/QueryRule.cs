@@ -279,8 +279,7 @@ namespace com.obrotro.wing.core
 		public override int GetHashCode()
 		{
 			// A null name hashes as 0.
-			int hash = (attrName != null ? attrName.GetHashCode() : 0) ^ @operator.GetHashCode() ^ hashValues();
-			return hash;
+			return (attrName != null ? attrName.GetHashCode() : 0) ^ @operator.GetHashCode() ^ hashValues();
 		}
 
 		/// <summary> Hash the array of values to be matched against this rule.

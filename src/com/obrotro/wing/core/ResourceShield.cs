@@ -19,7 +19,6 @@ namespace com.obrotro.wing.core
 		{
 			// Null fields mean "no copy made yet"; until then reads go through to the wrapped
 			// resource.
-			wrapped = null;
 			attributes = null;
 			behaviors = null;
 			wrapped = toWrap;
